@@ -55,7 +55,7 @@ namespace PatternLibrary.Controllers
             User user = db.Users.Where(x => x.UserID == identity.UserID).Single();
             int userid = user.UserID;
             var file = db.Patterns.Include("PatternSet").Where(x => x.ID == model.ID && x.PatternSet.Owner.UserID == userid).SingleOrDefault();
-            var fileWithName = file == null ? null : db.PatternSets.Include("Files").Where(x => x.Name.ToUpper() == file.Name.ToUpper()).SingleOrDefault();
+            var fileWithName = file == null ? null : db.Patterns.Where(x => x.PatternSet.ID == file.PatternSet.ID && x.Name.ToUpper() == model.Name.ToUpper()).SingleOrDefault();
             if (file != null)
             {
                 if (fileWithName == null)

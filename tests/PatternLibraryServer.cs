@@ -1,0 +1,54 @@
+using System.Configuration;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+using Amazon.Runtime;
+using Amazon.S3;
+using Amazon.S3.Model;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace Tests
+{
+    /// <summary>
+    /// Calls to the running PatternLibrary (FenveViaApiBaseURL) and to its s3rver.
+    /// </summary>
+    static class PatternLibraryServer
+    {
+        public static readonly string BaseUrl = ConfigurationManager.AppSettings["FenveViaApiBaseURL"].TrimEnd('/');
+        public static readonly HttpClient Http = new HttpClient();
+        static readonly AmazonS3Client s3 = new AmazonS3Client(new BasicAWSCredentials("S3RVER", "S3RVER"),
+            new AmazonS3Config { ServiceURL = ConfigurationManager.AppSettings["S3ServiceURL"], ForcePathStyle = true });
+
+        public static async Task<HttpResponseMessage> Post(string path, object body)
+        {
+            return await Http.PostAsync(BaseUrl + path, new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json"));
+        }
+
+        public static async Task<string> Login()
+        {
+            var response = await Post("/User/Login", new { username = "SampleUser", password = "any" });
+            return (string)JObject.Parse(await response.Content.ReadAsStringAsync())["token"];
+        }
+
+        public static async Task<JToken> Json(HttpResponseMessage response)
+        {
+            return JToken.Parse(await response.Content.ReadAsStringAsync());
+        }
+
+        public static async Task<JToken> GetJson(string path)
+        {
+            return await Json(await Http.GetAsync(BaseUrl + path));
+        }
+
+        public static void PutS3Object(string key, string content)
+        {
+            s3.PutObject(new PutObjectRequest { BucketName = "patternlibrary", Key = key, ContentBody = content, UseChunkEncoding = false });
+        }
+
+        public static bool S3ObjectExists(string key)
+        {
+            return s3.ListObjects("patternlibrary", key).S3Objects.Exists(x => x.Key == key);
+        }
+    }
+}
