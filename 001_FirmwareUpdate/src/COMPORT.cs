@@ -36,7 +36,7 @@ namespace FirmwareUpdate
 		{
 			if (LogMessageEvent != null)
 			{
-				LogMessageEvent(this, new LogMessageParameters { Message = msg, Type = MessageType.ApplicationLevel });
+				LogMessageEvent(this, new LogMessageParameters { Message = msg, Type = MessageType.ApplicationLevel, PrintTimestamp = printTimestamp });
 			}
 		}
 		private void LogMessage(string msg)
@@ -47,7 +47,7 @@ namespace FirmwareUpdate
 		{
 			if (LogMessageEvent != null)
 			{
-				LogMessageEvent(this, new LogMessageParameters { Message = msg, Type = MessageType.DeviceLevel });
+				LogMessageEvent(this, new LogMessageParameters { Message = msg, Type = MessageType.DeviceLevel, PrintTimestamp = printTimestamp });
 			}
 		}
 		private void LogDebugMessage(string msg)

@@ -413,7 +413,7 @@ namespace FirmwareUpdate {
             tmrSyncDevices.Stop();
             bwHoopStatusCheck.CancelAsync();
             watcher.EventArrived -= Watcher_EventArrived;
-            watcher.Stop();
+            watcher.Dispose();
         }
 
         private void TmrHeartbeat_Tick(object sender, EventArgs e) {
@@ -898,7 +898,7 @@ namespace FirmwareUpdate {
 
                 WebClient web = new WebClient();
                 web.DownloadStringCompleted += CheckForUpdates_DownloadStringCompleted;
-                Uri uri = new Uri("http://updates.example/fw-updates/updates.xml");
+                Uri uri = new Uri(System.Configuration.ConfigurationManager.AppSettings["FirmwareUpdatesURL"]);
                 messages.Add("Downloading " + uri.AbsoluteUri);
                 web.DownloadStringAsync(uri);
 
@@ -1099,10 +1099,10 @@ namespace FirmwareUpdate {
             foreach (string resourceName in resourceNames) {
                 if (extensions.Contains(Path.GetExtension(resourceName))) {
                     FileInfo outputFileInfo = new FileInfo(resourceName.Replace("FirmwareUpdate.Resources.", "")
-                                                                       .Replace("Windows7.", ".\\Windows7\\")
-                                                                       .Replace("Windows7_Signed.", ".\\Windows7_Signed\\")
-                                                                       .Replace("WindowsXP.", ".\\WindowsXP\\")
-                                                                       .Replace("OriginalFiles.", ".\\OriginalFiles\\"));
+                                                                       .Replace("Windows7.", Path.Combine(".", "Windows7") + Path.DirectorySeparatorChar)
+                                                                       .Replace("Windows7_Signed.", Path.Combine(".", "Windows7_Signed") + Path.DirectorySeparatorChar)
+                                                                       .Replace("WindowsXP.", Path.Combine(".", "WindowsXP") + Path.DirectorySeparatorChar)
+                                                                       .Replace("OriginalFiles.", Path.Combine(".", "OriginalFiles") + Path.DirectorySeparatorChar));
 
                     FileStream outputFile = outputFileInfo.OpenWrite();
                     Stream inputFile = assembly.GetManifestResourceStream(resourceName);
@@ -1119,6 +1119,7 @@ namespace FirmwareUpdate {
         }
 
         public void Init() {
+            this.mRecreateAllExecutableResources();
         }
 
         public List<string> PerformUpdate(string file) {
