@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -8,23 +9,38 @@ using FirmwareUpdate;
 namespace Tests
 {
     /// <summary>
-    /// The FirmwareUpdater started as Program.Main starts it, on its own UI thread, in a new
-    /// working folder; its controls are reached by name.
+    /// The FirmwareUpdater started by Program.Main, in a new working folder; its controls are
+    /// reached by name. Every window runs on one UI thread, as in the program.
     /// </summary>
     sealed class FirmwareUpdaterWindow : IDisposable
     {
+        static readonly BlockingCollection<Action> starts = new BlockingCollection<Action>();
+        static readonly Thread uiThread = StartUiThread();
+
         public readonly FirmwareUpdater Form;
-        readonly Thread thread;
+        readonly ManualResetEventSlim ended = new ManualResetEventSlim();
+
+        static Thread StartUiThread()
+        {
+            var thread = new Thread(() => { foreach (Action start in starts.GetConsumingEnumerable()) start(); }) { IsBackground = true };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            return thread;
+        }
 
         public FirmwareUpdaterWindow()
         {
             Environment.CurrentDirectory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
             Util.FirmwareUpdaterInstance = null;
-            thread = new Thread(() => typeof(FirmwareUpdater).Assembly.EntryPoint.Invoke(null, null));
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
+            starts.Add(() =>
+            {
+                try { typeof(FirmwareUpdater).Assembly.EntryPoint.Invoke(null, null); }
+                finally { ended.Set(); }
+            });
             WaitFor(() => Util.FirmwareUpdaterInstance != null && Util.FirmwareUpdaterInstance.IsHandleCreated && Util.FirmwareUpdaterInstance.Visible);
             Form = Util.FirmwareUpdaterInstance;
+            // Load has run once the status check has set the status line and the update check has logged.
+            WaitFor(() => Control<Label>("lblHoopStatus").Text.StartsWith("Device Status: ") && Log.Contains("Checking for updates..."));
         }
 
         public static void WaitFor(Func<bool> condition, int seconds = 30)
@@ -81,10 +97,20 @@ namespace Tests
             return dialog;
         }
 
+        /// <summary>
+        /// Closes the message box with the given title once it is open.
+        /// </summary>
+        public void CloseMessageBox(string title)
+        {
+            Form box = null;
+            WaitFor(() => (box = Call(() => Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Visible && x.Text == title))) != null);
+            Form.Invoke(new Action(box.Close));
+        }
+
         public void Dispose()
         {
             Form.Invoke(new Action(Form.Close));
-            thread.Join(30000);
+            ended.Wait(30000);
         }
     }
 }

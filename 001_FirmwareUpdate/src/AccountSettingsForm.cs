@@ -32,7 +32,7 @@ namespace FirmwareUpdate {
                     updater.LogMessage(string.Format("---FenveVia user '{0}' failed to log in. Syncing will be disabled--", username));
                 }
             });
-            this.Close();
+            this.DialogResult = DialogResult.OK;
         }
     }
 }
