@@ -1,12 +1,14 @@
 #!/bin/bash
 # Starts what the FirmwareUpdater talks to: PatternLibrary (start-patternlibrary.sh) and the update
 # server stand-in (stubs/updateserver, served by python3 -m http.server on 127.0.0.1:8091); builds
-# the updater and opens its window under Mono. Without a display it starts Xvfb on :99 first
+# the updater and opens its window under Mono, with the hoop's stand-in programs (stubs/hoop:
+# DFU-programmer.exe, format.com) on PATH. Without a display it starts Xvfb on :99 first
 # (screenshot: DISPLAY=:99 import -window root shot.png). The updater runs in its output folder,
 # where it writes the update list, the firmware files and its driver folders.
 set -e
 cd "$(dirname "$0")"
 RUN=${PATTERNLIBRARY_RUN:-/tmp/patternlibrary}
+export PATH="$PWD/stubs/hoop:$PATH"
 
 if ! { [ -f "$RUN/fastcgi.pid" ] && kill -0 "$(cat "$RUN/fastcgi.pid")" 2> /dev/null; }; then
     ./start-patternlibrary.sh

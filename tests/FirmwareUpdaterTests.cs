@@ -6,6 +6,8 @@ using System.Windows.Forms;
 using FirmwareUpdate;
 using Xunit;
 
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests
 {
     [Collection("FirmwareUpdater")]
@@ -56,7 +58,7 @@ namespace Tests
                 WaitForUpdates(window);
                 File.WriteAllText("Local_Build.hex", ":00000001FF");
                 window.ClickMenu("advancedModeToolStripMenuItem", later: true);
-                window.CloseMessageBox("Warning!");
+                window.AnswerMessageBox("Warning!", "OK");
                 FirmwareUpdaterWindow.WaitFor(() => window.Files.Contains("Local_Build.hex"));
                 Assert.Equal(AllUpdates.Concat(new[] { "Local_Build.hex" }).OrderBy(x => x), window.Files.OrderBy(x => x));
 
@@ -65,7 +67,7 @@ namespace Tests
                 Assert.Equal(new[] { "Infinity_Wand_92.hex", "Phoenix_92_WS2812.hex" }, window.Files.OrderBy(x => x));
                 window.Form.Hoop.BoardRevision = 107;
                 window.ClickMenu("advancedModeToolStripMenuItem", later: true);
-                window.CloseMessageBox("Warning!");
+                window.AnswerMessageBox("Warning!", "OK");
                 window.ClickMenu("advancedModeToolStripMenuItem");
                 Assert.Equal(new[] { "Phoenix_107_APA102_WS2812.hex", "Phoenix_V2_107_APA102_WS2812.hex" }, window.Files.OrderBy(x => x));
             }

@@ -98,13 +98,13 @@ namespace Tests
         }
 
         /// <summary>
-        /// Closes the message box with the given title once it is open.
+        /// Clicks a button of the message box with the given title once it is open, on the thread that shows it.
         /// </summary>
-        public void CloseMessageBox(string title)
+        public void AnswerMessageBox(string title, string button)
         {
             Form box = null;
-            WaitFor(() => (box = Call(() => Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Visible && x.Text == title))) != null);
-            Form.Invoke(new Action(box.Close));
+            WaitFor(() => (box = Call(() => Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Visible && x.Text == title && x.GetType().Name == "MessageBoxForm"))) != null);
+            box.Invoke(new Action(() => box.Controls.OfType<Button>().Single(x => x.Text == button).PerformClick()));
         }
 
         public void Dispose()

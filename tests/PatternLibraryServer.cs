@@ -1,3 +1,4 @@
+using System;
 using System.Configuration;
 using System.Net.Http;
 using System.Text;
@@ -18,7 +19,7 @@ namespace Tests
         public static readonly string BaseUrl = ConfigurationManager.AppSettings["FenveViaApiBaseURL"].TrimEnd('/');
         public static readonly HttpClient Http = new HttpClient();
         static readonly AmazonS3Client s3 = new AmazonS3Client(new BasicAWSCredentials("S3RVER", "S3RVER"),
-            new AmazonS3Config { ServiceURL = ConfigurationManager.AppSettings["S3ServiceURL"], ForcePathStyle = true });
+            new AmazonS3Config { ServiceURL = ConfigurationManager.AppSettings["S3ServiceURL"], ForcePathStyle = true, Timeout = TimeSpan.FromSeconds(10) });
 
         public static async Task<HttpResponseMessage> Post(string path, object body)
         {
@@ -41,14 +42,15 @@ namespace Tests
             return await Json(await Http.GetAsync(BaseUrl + path));
         }
 
+        // The S3 calls run on the thread pool, away from the test's synchronization context.
         public static void PutS3Object(string key, string content)
         {
-            s3.PutObject(new PutObjectRequest { BucketName = "patternlibrary", Key = key, ContentBody = content, UseChunkEncoding = false });
+            Task.Run(() => s3.PutObject(new PutObjectRequest { BucketName = "patternlibrary", Key = key, ContentBody = content, UseChunkEncoding = false })).Wait();
         }
 
         public static bool S3ObjectExists(string key)
         {
-            return s3.ListObjects("patternlibrary", key).S3Objects.Exists(x => x.Key == key);
+            return Task.Run(() => s3.ListObjects("patternlibrary", key).S3Objects.Exists(x => x.Key == key)).Result;
         }
     }
 }

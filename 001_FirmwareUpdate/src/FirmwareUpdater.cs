@@ -275,7 +275,7 @@ namespace FirmwareUpdate {
                     }
                     LogMessage(string.Format("Downloading file '{0}' to device '{1}' ({2}) from pattern set '{3}'", file.Name, device.DriveInfo.VolumeLabel, device.DriveInfo.Name, patternSet.Name));
                     try {
-                        webClient.DownloadFile(api.GetApiURL(file.URL), string.Format("{0}\\{1}", device.DriveInfo.Name, file.Name));
+                        webClient.DownloadFile(api.GetApiURL(file.URL), Path.Combine(device.DriveInfo.Name, file.Name));
                     } catch (Exception) {
                         string msg = string.Format("Failed to download file '{0}'", file.Name);
                         LogMessage(msg);
@@ -307,7 +307,7 @@ namespace FirmwareUpdate {
             }
 
             foreach (var fileToDelete in filesToDelete) {
-                var fileToDeletePath = device.DriveInfo.Name + fileToDelete;
+                var fileToDeletePath = Path.Combine(device.DriveInfo.Name, fileToDelete);
                 LogMessage(string.Format("Deleting file '{0}' from device '{1}' ({2}) not found in pattern set '{3}'", fileToDelete, device.DriveInfo.VolumeLabel, device.DriveInfo.Name, patternSet.Name));
                 try {
                     System.IO.File.Delete(fileToDeletePath);
@@ -623,7 +623,7 @@ namespace FirmwareUpdate {
         private void SetUpdateButtonStatus() {
             if (btnUpdate.InvokeRequired) {
                 SetUpdateButtonStatusDelegate ssl = new SetUpdateButtonStatusDelegate(SetUpdateButtonStatus);
-                this.Invoke(ssl);
+                btnUpdate.Invoke(ssl);
             } else {
                 if (this.Hoop.Status == HoopStatusInfo.WAITING_FOR_CONFIGURATION_TO_COMPLETE) {
                     btnUpdate.Enabled = false;
@@ -642,7 +642,7 @@ namespace FirmwareUpdate {
         private void UpdateHoopStatusLabel(string label) {
             if (lblHoopStatus.InvokeRequired) {
                 UpdateHoopStatusLabelDelegate ssl = new UpdateHoopStatusLabelDelegate(UpdateHoopStatusLabel);
-                this.Invoke(ssl, new object[] { label });
+                lblHoopStatus.Invoke(ssl, new object[] { label });
             } else {
                 lblHoopStatus.Text = label;
             }
@@ -983,7 +983,7 @@ namespace FirmwareUpdate {
         private void RefreshFirmwareList() {
             if (lstFiles.InvokeRequired) {
                 RefreshFirmwareListDelegate ssl = new RefreshFirmwareListDelegate(RefreshFirmwareList);
-                this.Invoke(ssl);
+                lstFiles.Invoke(ssl);
             } else {
                 lstFiles.Items.Clear();
 
@@ -1022,7 +1022,7 @@ namespace FirmwareUpdate {
         private void AddUpdateToList(UpdateInfo updateInfo) {
             if (lstFiles.InvokeRequired) {
                 AddUpdateToListDelegate ssl = new AddUpdateToListDelegate(AddUpdateToList);
-                this.Invoke(ssl, new object[] { updateInfo });
+                lstFiles.Invoke(ssl, new object[] { updateInfo });
             } else {
                 ListViewItem item = new ListViewItem();
                 item.Tag = updateInfo;                      //store a reference to this update
@@ -1036,7 +1036,7 @@ namespace FirmwareUpdate {
         private void SetSelectedUpdate(int x) {
             if (lstFiles.InvokeRequired) {
                 SetSelectedUpdateDelegate ssl = new SetSelectedUpdateDelegate(SetSelectedUpdate);
-                this.Invoke(ssl, new object[] { x });
+                lstFiles.Invoke(ssl, new object[] { x });
             } else {
                 lstFiles.Items[x].Selected = true;
             }
@@ -1414,7 +1414,7 @@ namespace FirmwareUpdate {
             DriveInfo device = (DriveInfo)e.Argument;
             this.LogMessage(string.Format("Loading files to {0} ({1})...", device.Name, device.VolumeLabel));
             try {
-                Util.Copy("OriginalFiles\\", device.Name);
+                Util.Copy("OriginalFiles", device.Name);
                 this.LogMessage("OK!");
             } catch (Exception) {
                 this.LogMessage("FAILED!");
