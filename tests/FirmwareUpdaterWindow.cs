@@ -1,13 +1,30 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using FirmwareUpdate;
+using Xunit;
+using Xunit.Abstractions;
+
+[assembly: TestCollectionOrderer("Tests.WindowTestsLast", "Tests")]
 
 namespace Tests
 {
+    /// <summary>
+    /// Runs the FirmwareUpdater's window tests last: dialogs that it shows from its timer threads leave
+    /// WinForms' synchronization context on thread-pool threads, where later async tests would wait forever.
+    /// </summary>
+    public class WindowTestsLast : ITestCollectionOrderer
+    {
+        public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> testCollections)
+        {
+            return testCollections.OrderBy(x => x.DisplayName == "FirmwareUpdater" ? 1 : 0);
+        }
+    }
+
     /// <summary>
     /// The FirmwareUpdater started by Program.Main, in a new working folder; its controls are
     /// reached by name. Every window runs on one UI thread, as in the program.
@@ -15,14 +32,27 @@ namespace Tests
     sealed class FirmwareUpdaterWindow : IDisposable
     {
         static readonly BlockingCollection<Action> starts = new BlockingCollection<Action>();
+        static Control uiControl;
         static readonly Thread uiThread = StartUiThread();
 
         public readonly FirmwareUpdater Form;
         readonly ManualResetEventSlim ended = new ManualResetEventSlim();
+        // Set while no action of Later runs: Mono drops a Close, or the end of Run, that comes while a dialog winds down.
+        readonly ManualResetEventSlim pending = new ManualResetEventSlim(true);
 
         static Thread StartUiThread()
         {
-            var thread = new Thread(() => { foreach (Action start in starts.GetConsumingEnumerable()) start(); }) { IsBackground = true };
+            // Synchronous web calls under Mono wait for thread-pool threads, and the windows that
+            // the tests open and close leave some blocked (status checks queued on their lock):
+            // the test process gets threads to spare.
+            ThreadPool.SetMinThreads(200, 200);
+            System.Net.ServicePointManager.DefaultConnectionLimit = 100;
+            var thread = new Thread(() =>
+            {
+                uiControl = new Control();
+                uiControl.CreateControl();
+                foreach (Action start in starts.GetConsumingEnumerable()) start();
+            }) { IsBackground = true };
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
             return thread;
@@ -82,9 +112,23 @@ namespace Tests
         {
             Action click = () => ((ToolStripMenuItem)Form.MainMenuStrip.Items.Cast<ToolStripMenuItem>().Single().DropDownItems[name]).PerformClick();
             if (later)
-                Form.BeginInvoke(click);
+                Later(click);
             else
                 Form.Invoke(click);
+        }
+
+        /// <summary>
+        /// Runs an action that opens a dialog on the UI thread, once the one before has returned.
+        /// </summary>
+        public void Later(Action action)
+        {
+            pending.Wait(30000);
+            pending.Reset();
+            Form.BeginInvoke(new Action(() =>
+            {
+                try { action(); }
+                finally { pending.Set(); }
+            }));
         }
 
         /// <summary>
@@ -105,12 +149,21 @@ namespace Tests
             Form box = null;
             WaitFor(() => (box = Call(() => Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Visible && x.Text == title && x.GetType().Name == "MessageBoxForm"))) != null);
             box.Invoke(new Action(() => box.Controls.OfType<Button>().Single(x => x.Text == button).PerformClick()));
+            // The window is disabled while the box's modal loop runs, and would not close then.
+            WaitFor(() => Call(() => Form.Enabled));
         }
 
         public void Dispose()
         {
-            Form.Invoke(new Action(Form.Close));
-            ended.Wait(30000);
+            pending.Wait(30000);
+            for (int i = 0; i < 6 && !ended.IsSet; i++)
+            {
+                if (Form.IsHandleCreated)
+                    Form.BeginInvoke(new Action(Form.Close));
+                else
+                    uiControl.BeginInvoke(new Action(Application.ExitThread));
+                ended.Wait(5000);
+            }
         }
     }
 }

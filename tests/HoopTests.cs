@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using FenveVia;
 using FirmwareUpdate;
@@ -39,7 +40,7 @@ namespace Tests
                     WaitForStatus(window, MassStorage);
                     Assert.Contains("Detected Phoenix hoop. Revision=107", window.Log);
                     Assert.Equal(LedType.APA102, window.Form.Hoop.LED_TYPE);
-                    Assert.Empty(Application.OpenForms.OfType<ConfigurationWizard>().Where(x => x.Visible));
+                    Assert.DoesNotContain(Application.OpenForms.OfType<ConfigurationWizard>(), x => x.Visible);
                 }
                 WaitForStatus(window, "Device Status: NOT FOUND");
 
@@ -102,7 +103,7 @@ namespace Tests
             using (var window = new FirmwareUpdaterWindow())
             using (new StandInHoop("--revision 92 --led WS2812"))
             {
-                window.Form.BeginInvoke(new Action(() => window.Control<Button>("btnUpdate").PerformClick()));
+                window.Later(() => window.Control<Button>("btnUpdate").PerformClick());
                 window.AnswerMessageBox("", "OK");
                 Assert.DoesNotContain("Waiting for hoop...", window.Log);
 
@@ -150,7 +151,7 @@ namespace Tests
             PutS3Object("SampleUser/1/zpink.bmp", "zpink");
             using (var window = new FirmwareUpdaterWindow())
             {
-                Assert.True(window.Form.api.LoginSynchronous("SampleUser", "any"));
+                Assert.True(Task.Run(() => window.Form.api.LoginSynchronous("SampleUser", "any")).Result);
                 using (new StandInHoop("--led WS2812 --serial SN123123123 --bluetooth 11:22:33:44:55:66 --file old_pattern.bmp --file settings.cfg --file deviceinfo.txt --file blackstar.bmp"))
                 {
                     FirmwareUpdaterWindow.WaitFor(() => window.Log.Contains("Failed to download file 'zyellow.bmp'"), 60);
@@ -165,11 +166,12 @@ namespace Tests
                 using (new StandInHoop("--led WS2812 --serial SN123123123 --bluetooth 0A:0B:0C:0D:0E:77"))
                 {
                     window.AnswerMessageBox("Link Device?", "Yes");
+                    // Calls into async code run on the thread pool, away from the synchronization context of the dialogs.
                     var api = new MelvaLor();
-                    api.LoginSynchronous("SampleUser", "any");
+                    Task.Run(() => api.LoginSynchronous("SampleUser", "any")).Wait();
                     PatternLibrary.Models.ConnectedDevice linked = null;
-                    FirmwareUpdaterWindow.WaitFor(() => (linked = api.GetLinkedDevices().Result.SingleOrDefault(x => x.Address == "0A:0B:0C:0D:0E:77")) != null);
-                    Http.DeleteAsync(BaseUrl + "/ConnectedDevice/Delete?connectedDeviceID=" + linked.ID + "&token=" + Login().Result).Wait();
+                    FirmwareUpdaterWindow.WaitFor(() => (linked = Task.Run(() => api.GetLinkedDevices()).Result.SingleOrDefault(x => x.Address == "0A:0B:0C:0D:0E:77")) != null);
+                    Task.Run(async () => await Http.DeleteAsync(BaseUrl + "/ConnectedDevice/Delete?connectedDeviceID=" + linked.ID + "&token=" + await Login())).Wait();
                     Assert.Equal("/media/PHOENIX", linked.Name);
                     Assert.Equal("SN123123123", linked.Device.Serial);
                 }

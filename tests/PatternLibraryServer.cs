@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
@@ -16,6 +17,13 @@ namespace Tests
     /// </summary>
     static class PatternLibraryServer
     {
+        static PatternLibraryServer()
+        {
+            // Responses the tests only look at the status of keep their connection until collected;
+            // the two connections a host gets by default would run out.
+            ServicePointManager.DefaultConnectionLimit = 100;
+        }
+
         public static readonly string BaseUrl = ConfigurationManager.AppSettings["FenveViaApiBaseURL"].TrimEnd('/');
         public static readonly HttpClient Http = new HttpClient();
         static readonly AmazonS3Client s3 = new AmazonS3Client(new BasicAWSCredentials("S3RVER", "S3RVER"),
