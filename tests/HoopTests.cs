@@ -146,6 +146,8 @@ namespace Tests
         [Fact]
         public void ALinkedHoopGetsItsPatternSetAndARegisteredOneIsOfferedLinking()
         {
+            // Of the seeded set, only these three are in S3: zyellow.bmp and the rest fail to download.
+            DeleteS3Objects("SampleUser/1/");
             PutS3Object("SampleUser/1/afghan.bmp", "afghan");
             PutS3Object("SampleUser/1/blackstar.bmp", "blackstar");
             PutS3Object("SampleUser/1/zpink.bmp", "zpink");

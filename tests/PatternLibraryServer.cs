@@ -56,6 +56,11 @@ namespace Tests
             Task.Run(() => s3.PutObject(new PutObjectRequest { BucketName = "patternlibrary", Key = key, ContentBody = content, UseChunkEncoding = false })).Wait();
         }
 
+        public static void DeleteS3Objects(string prefix)
+        {
+            Task.Run(() => s3.ListObjects("patternlibrary", prefix).S3Objects.ForEach(x => s3.DeleteObject("patternlibrary", x.Key))).Wait();
+        }
+
         public static bool S3ObjectExists(string key)
         {
             return Task.Run(() => s3.ListObjects("patternlibrary", key).S3Objects.Exists(x => x.Key == key)).Result;

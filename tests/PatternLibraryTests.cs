@@ -163,6 +163,7 @@ namespace Tests
         public async Task PatternImagesAreServedFromS3AndMissingOnesAre404()
         {
             PutS3Object("SampleUser/1/zpink.bmp", "zpink");
+            DeleteS3Objects("SampleUser/1/no-such-pattern.bmp");
             Assert.Equal("zpink", await Http.GetStringAsync(BaseUrl + "/PatternLibrary/SampleUser/1/zpink.bmp"));
             Assert.Equal(HttpStatusCode.NotFound, (await Http.GetAsync(BaseUrl + "/PatternLibrary/SampleUser/1/no-such-pattern.bmp")).StatusCode);
         }
