@@ -132,7 +132,7 @@ namespace Tests
                 Assert.Contains("---FenveVia user 'Nobody' failed to log in. Syncing will be disabled--", window.Log);
                 Assert.True(window.Form.api.IsLoggedIn);
             }
-            using (var window = new FirmwareUpdaterWindow())
+            using (var window = new FirmwareUpdaterWindow(keepSavedAccount: true))
             {
                 FirmwareUpdaterWindow.WaitFor(() => window.Log.Contains("---FenveVia user 'SampleUser' successfully logged in---"));
             }

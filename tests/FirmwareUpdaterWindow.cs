@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -58,8 +59,17 @@ namespace Tests
             return thread;
         }
 
-        public FirmwareUpdaterWindow()
+        /// <summary>
+        /// Starts the window with no saved account, unless the one saved before is kept.
+        /// </summary>
+        public FirmwareUpdaterWindow(bool keepSavedAccount = false)
         {
+            if (!keepSavedAccount)
+            {
+                var settings = (ApplicationSettingsBase)typeof(FirmwareUpdater).Assembly.GetType("FirmwareUpdate.Properties.Settings").GetProperty("Default").GetValue(null);
+                settings["Username"] = settings["Password"] = "";
+                settings.Save();
+            }
             Environment.CurrentDirectory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
             Util.FirmwareUpdaterInstance = null;
             starts.Add(() =>
@@ -156,12 +166,16 @@ namespace Tests
         public void Dispose()
         {
             pending.Wait(30000);
+            // Whether the window is still open is asked on the UI thread: a close under way there destroys its handle.
             for (int i = 0; i < 6 && !ended.IsSet; i++)
             {
-                if (Form.IsHandleCreated)
-                    Form.BeginInvoke(new Action(Form.Close));
-                else
-                    uiControl.BeginInvoke(new Action(Application.ExitThread));
+                uiControl.BeginInvoke(new Action(() =>
+                {
+                    if (Form.IsHandleCreated)
+                        Form.Close();
+                    else
+                        Application.ExitThread();
+                }));
                 ended.Wait(5000);
             }
         }

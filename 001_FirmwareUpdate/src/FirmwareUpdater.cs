@@ -896,6 +896,9 @@ namespace FirmwareUpdate {
                 List<string> messages = new List<string>();
                 messages.Add("Checking for updates...");
 
+                //A pool thread that showed a dialog from a timer keeps WinForms' context: the completion below
+                //and its firmware downloads would then run on the UI thread.
+                SynchronizationContext.SetSynchronizationContext(null);
                 WebClient web = new WebClient();
                 web.DownloadStringCompleted += CheckForUpdates_DownloadStringCompleted;
                 Uri uri = new Uri(System.Configuration.ConfigurationManager.AppSettings["FirmwareUpdatesURL"]);
