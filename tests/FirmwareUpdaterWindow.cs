@@ -166,16 +166,12 @@ namespace Tests
         public void Dispose()
         {
             pending.Wait(30000);
-            // Whether the window is still open is asked on the UI thread: a close under way there destroys its handle.
             for (int i = 0; i < 6 && !ended.IsSet; i++)
             {
-                uiControl.BeginInvoke(new Action(() =>
-                {
-                    if (Form.IsHandleCreated)
-                        Form.Close();
-                    else
-                        Application.ExitThread();
-                }));
+                if (Form.IsHandleCreated)
+                    Form.BeginInvoke(new Action(Form.Close));
+                else
+                    uiControl.BeginInvoke(new Action(Application.ExitThread));
                 ended.Wait(5000);
             }
         }

@@ -73,6 +73,9 @@ namespace FirmwareUpdate {
 
         public FirmwareUpdater() {
             this.InitializeComponent();
+            //Mono knows the window's thread (InvokeRequired) only once its handle exists, and runs Load while it creates
+            //a visible window's handle: created here, the threads that Load starts log through Invoke.
+            this.CreateHandle();
 
             Util.FirmwareUpdaterInstance = this;
         }
