@@ -1,5 +1,7 @@
 using System;
 using System.Configuration;
+using System.Data.SQLite;
+using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Text;
@@ -59,6 +61,22 @@ namespace Tests
         public static void DeleteS3Objects(string prefix)
         {
             Task.Run(() => s3.ListObjects("patternlibrary", prefix).S3Objects.ForEach(x => s3.DeleteObject("patternlibrary", x.Key))).Wait();
+        }
+
+        /// <summary>
+        /// A connected device of another user (OtherUser, added if missing), written straight to the running PatternLibrary's database.
+        /// </summary>
+        public static long AddOtherUsersConnectedDevice()
+        {
+            string database = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "002_PatternLibrary", "src", "App_Data", "PatternLibrary.sqlite");
+            using (var connection = new SQLiteConnection("Data Source=" + database + ";Foreign Keys=True"))
+            {
+                connection.Open();
+                var command = new SQLiteCommand("INSERT OR IGNORE INTO \"User\" (UserID, Username, LastDataModifiedDate) VALUES (181, 'OtherUser', @date);"
+                    + " INSERT INTO ConnectedDevice (Name, Address, User_UserID) VALUES ('OTHER', '0A:0B:0C:0D:0E:0F', 181); SELECT last_insert_rowid();", connection);
+                command.Parameters.AddWithValue("@date", DateTime.Now);
+                return (long)command.ExecuteScalar();
+            }
         }
 
         public static bool S3ObjectExists(string key)

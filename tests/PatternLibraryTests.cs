@@ -115,6 +115,9 @@ namespace Tests
             JToken listed = (await GetJson("/ConnectedDevice/List?token=" + token)).Single(x => (int)x["ID"] == (int)added["ID"]);
             Assert.Equal("RENAMED", (string)listed["Name"]);
             Assert.Equal("SN123123124", (string)listed["Device"]["Serial"]);
+            long othersDevice = AddOtherUsersConnectedDevice();
+            JToken refused = await Json(await Post("/ConnectedDevice/Update?token=" + token, new { ID = othersDevice, Name = "TAKEN", Address = "a1b2c3d4e5f8" }));
+            Assert.Equal("File doesn't exist.", (string)refused["Error"]);
 
             await Http.DeleteAsync(BaseUrl + "/ConnectedDevice/Delete?connectedDeviceID=" + added["ID"] + "&token=" + token);
             Assert.DoesNotContain(await GetJson("/ConnectedDevice/List?token=" + token), x => (int)x["ID"] == (int)added["ID"]);
@@ -160,12 +163,15 @@ namespace Tests
         }
 
         [Fact]
-        public async Task PatternImagesAreServedFromS3AndMissingOnesAre404()
+        public async Task PatternImagesAreServedFromS3ToTheirOwnerAndMissingOnesAre404()
         {
             PutS3Object("SampleUser/1/zpink.bmp", "zpink");
-            DeleteS3Objects("SampleUser/1/no-such-pattern.bmp");
-            Assert.Equal("zpink", await Http.GetStringAsync(BaseUrl + "/PatternLibrary/SampleUser/1/zpink.bmp"));
-            Assert.Equal(HttpStatusCode.NotFound, (await Http.GetAsync(BaseUrl + "/PatternLibrary/SampleUser/1/no-such-pattern.bmp")).StatusCode);
+            DeleteS3Objects("SampleUser/1/zyellow.bmp");
+            string token = await Login();
+            Assert.Equal("zpink", await Http.GetStringAsync(BaseUrl + "/PatternLibrary/SampleUser/1/zpink.bmp?token=" + token));
+            Assert.Equal(HttpStatusCode.NotFound, (await Http.GetAsync(BaseUrl + "/PatternLibrary/SampleUser/1/zyellow.bmp?token=" + token)).StatusCode);
+            // The seeded patterns are private: none loads without its owner's token.
+            Assert.Equal(HttpStatusCode.NotFound, (await Http.GetAsync(BaseUrl + "/PatternLibrary/SampleUser/1/zpink.bmp")).StatusCode);
         }
 
         [Fact]

@@ -60,6 +60,7 @@ namespace FirmwareUpdate {
         private object lock_HeartBeat = new object();
         private bool AdvancedMode;
         private DateTime UserLastDataModifiedDate;
+        private string patternLibraryCookie;
         public DateTime firmwareUpdateStatusChanged = DateTime.Now;
 
         public FirmwareUpdateStatus firmwareUpdateStatus;
@@ -265,6 +266,7 @@ namespace FirmwareUpdate {
             FileInfo[] patternFiles = di.GetFiles();
 
             var webClient = new WebClient();
+            webClient.Headers.Add(HttpRequestHeader.Cookie, patternLibraryCookie);    //private patterns load only for their owner
             foreach (var file in patternSet.Files) {
                 if (!patternFiles.Where(x => x.Name == file.Name).Any()) {
                     if (!IsPlainFileName(file.Name)) {
@@ -328,6 +330,7 @@ namespace FirmwareUpdate {
         }
 
         private void Api_Authenticated(object sender, LoginFenveViaResponse args) {
+            patternLibraryCookie = args.cookie_name + "=" + args.cookie;
         }
 
         enum DeviceAssociationStatus {

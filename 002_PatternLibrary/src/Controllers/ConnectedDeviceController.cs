@@ -99,7 +99,9 @@ namespace PatternLibrary.Controllers
 
             User user = db.Users.Include("ConnectedDevices").Include("ConnectedDevices.Device").Include("ConnectedDevices.PatternSet").Where(x => x.UserID == userid).SingleOrDefault();
 
-            ConnectedDevice existingConnectedDevice = db.ConnectedDevices.Where(x => x.ID == updatedConnectedDevice.ID).SingleOrDefault();
+            ConnectedDevice existingConnectedDevice = user.ConnectedDevices.Where(x => x.ID == updatedConnectedDevice.ID).SingleOrDefault();
+            if (existingConnectedDevice == null)
+                return Json(new { Error = "File doesn't exist." });
             PatternSet patternSet = db.PatternSets.Where(x => x.ID == updatedConnectedDevice.PatternSetID).SingleOrDefault();
             Device device = db.Devices.Where(x => x.ID == updatedConnectedDevice.DeviceID).SingleOrDefault();
 
@@ -112,6 +114,13 @@ namespace PatternLibrary.Controllers
             db.SaveChanges();
 
             return Json(new DTOConnectedDevice(existingConnectedDevice));
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                db.Dispose();
+            base.Dispose(disposing);
         }
     }
 }

@@ -69,5 +69,12 @@ namespace PatternLibrary.Controllers
 
             return Json(new { Error = "File doesn't exist." });
         }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                db.Dispose();
+            base.Dispose(disposing);
+        }
     }
 }

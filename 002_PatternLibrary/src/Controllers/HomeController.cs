@@ -14,8 +14,10 @@ namespace PatternLibrary.Controllers
         {
             try
             {
-                PatternLibraryContext db = new PatternLibraryContext();
-                List<User> users = db.Users.ToList();
+                using (PatternLibraryContext db = new PatternLibraryContext())
+                {
+                    List<User> users = db.Users.ToList();
+                }
             }
             catch (Exception e)
             {

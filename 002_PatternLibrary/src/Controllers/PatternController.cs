@@ -28,7 +28,7 @@ namespace PatternLibrary.Controllers
             User user = db.Users.Where(x => x.UserID == identity.UserID).Single();
             int userid = user.UserID;
             var files = db.Patterns.Include("PatternSet").Where(x => ids.Contains(x.ID) && x.PatternSet.Owner.UserID == userid).ToList();
-            if (files != null)
+            if (files.Any())
             {
                 foreach (var file in files)
                 {
@@ -158,7 +158,8 @@ namespace PatternLibrary.Controllers
                     {
                         FileInfo fInfo = AmazonS3Adapter.Instance.GetCachedObjectOrDownloadFromS3(AmazonS3Adapter.Instance.GetS3Path(file.URL));
 
-                        zipArchive.CreateEntryFromFile(fInfo.FullName, file.Name, CompressionLevel.Fastest);
+                        if (fInfo != null)
+                            zipArchive.CreateEntryFromFile(fInfo.FullName, file.Name, CompressionLevel.Fastest);
                     }
                 }
 
@@ -166,6 +167,13 @@ namespace PatternLibrary.Controllers
                 result.FileDownloadName = String.Format("Patterns_{0}", DateTime.Now.ToString("yyyMMdd")) + ".zip";
                 return result;
             }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                db.Dispose();
+            base.Dispose(disposing);
         }
     }
 }

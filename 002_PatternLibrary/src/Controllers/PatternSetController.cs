@@ -42,5 +42,12 @@ namespace PatternLibrary.Controllers
             }
             return user.PatternSets.ToList();
         }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                db.Dispose();
+            base.Dispose(disposing);
+        }
     }
 }

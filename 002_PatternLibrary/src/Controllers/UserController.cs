@@ -36,5 +36,12 @@ namespace PatternLibrary.Controllers
             User user = db.Users.Where(x => x.UserID == userid).Single();
             return Json(user.LastDataModifiedDate, JsonRequestBehavior.AllowGet);
         }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                db.Dispose();
+            base.Dispose(disposing);
+        }
     }
 }
