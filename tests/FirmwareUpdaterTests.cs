@@ -81,8 +81,8 @@ namespace Tests
                 string folder = Environment.CurrentDirectory;
                 window.ClickMenu("installDriversToolStripMenuItem");
 
-                // Linux reports its kernel version, 6.x: the Windows 7 branch.
-                Assert.Contains("Detected Windows7 x", window.Log);
+                // Linux reports its kernel version, 6.x: the Windows 7 branch, on this 64-bit machine.
+                Assert.Contains("Detected Windows7 x64", window.Log);
                 string batchFile = File.ReadAllText(Path.Combine("Windows7", "InstallDrivers.bat"));
                 Assert.Contains(Path.Combine(folder, "Windows7") + "\\atmel_usb_dfu.inf", batchFile);
                 Assert.Equal(folder, Environment.CurrentDirectory);
@@ -115,6 +115,17 @@ namespace Tests
         }
 
         [Fact]
+        public void ClosingALostSerialPortLeavesAPortOpenedAfterIt()
+        {
+            var port = new COMPort { SerialPort = new System.IO.Ports.SerialPort("lost-port") };
+            var reopened = new System.IO.Ports.SerialPort("reopened-port");
+            port.Dispose();
+            port.SerialPort = reopened;
+            System.Threading.Thread.Sleep(1000);
+            Assert.Same(reopened, port.SerialPort);
+        }
+
+        [Fact]
         public void AccountSettingsAreSavedAndLoggedInWithAndTheSavedNameSignsInAtTheNextStart()
         {
             using (var window = new FirmwareUpdaterWindow())
@@ -131,6 +142,8 @@ namespace Tests
                 FirmwareUpdaterWindow.WaitFor(() => window.Log.Contains("---FenveVia user 'SampleUser' successfully logged in---"));
                 Assert.Contains("---FenveVia user 'Nobody' failed to log in. Syncing will be disabled--", window.Log);
                 Assert.True(window.Form.api.IsLoggedIn);
+                var saved = (System.Configuration.ApplicationSettingsBase)typeof(FirmwareUpdater).Assembly.GetType("FirmwareUpdate.Properties.Settings").GetProperty("Default").GetValue(null);
+                Assert.DoesNotContain("secret", (string)saved["Password"]);
             }
             using (var window = new FirmwareUpdaterWindow(keepSavedAccount: true))
             {

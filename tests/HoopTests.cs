@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using FenveVia;
@@ -47,6 +48,7 @@ namespace Tests
                 using (new StandInHoop("--revision 92 --led NONE"))
                 {
                     ConfigurationWizard wizard = window.Dialog<ConfigurationWizard>();
+                    Assert.False(window.Call(() => wizard.InvokeRequired));     // shown on the window's thread
                     Assert.Equal(UpdateOrder.ConfigureFirstThenUpdateFirmware, window.Form._UpdateOrder);
                     wizard.Invoke(new Action(() => ((Button)wizard.Controls["btnCancel"]).PerformClick()));
                     WaitForStatus(window, MassStorage);
@@ -164,6 +166,15 @@ namespace Tests
                     Assert.Equal("zpink", File.ReadAllText(Path.Combine(StandInHoop.Drive, "zpink.bmp")));
                 }
                 FirmwareUpdaterWindow.WaitFor(() => window.Log.Contains("Device /media/PHOENIX (/media/PHOENIX) disconnected."));
+
+                using (new StandInHoop("--led WS2812 --serial SN123123123 --bluetooth 0A:0B:0C:0D:0E:77"))
+                {
+                    // Declined: the sync timer does not ask again while the account's data stays the same.
+                    window.AnswerMessageBox("Link Device?", "No");
+                    var syncTimerElapsed = typeof(FirmwareUpdater).GetMethod("TmrSyncDevices_Elapsed", BindingFlags.NonPublic | BindingFlags.Instance);
+                    Assert.True(Task.Run(() => syncTimerElapsed.Invoke(window.Form, new object[] { null, null })).Wait(20000));
+                }
+                FirmwareUpdaterWindow.WaitFor(() => window.Log.Split(new[] { "disconnected." }, StringSplitOptions.None).Length == 3);
 
                 using (new StandInHoop("--led WS2812 --serial SN123123123 --bluetooth 0A:0B:0C:0D:0E:77"))
                 {

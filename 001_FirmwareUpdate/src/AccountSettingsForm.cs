@@ -15,13 +15,13 @@ namespace FirmwareUpdate {
 
         private void AccountSettingsForm_Load(object sender, EventArgs e) {
             txtUsername.Text = Settings.Default.Username;
-            txtPassword.Text = Settings.Default.Password;
+            txtPassword.Text = Util.UnprotectPassword(Settings.Default.Password);
         }
 
         private void btnSave_Click(object sender, EventArgs e) {
             string username = txtUsername.Text;
             Settings.Default["Username"] = username;
-            Settings.Default["Password"] = txtPassword.Text;
+            Settings.Default["Password"] = Util.ProtectPassword(txtPassword.Text);
             Settings.Default.Save();
 
             FirmwareUpdater updater = this.FirmwareUpdaterForm;

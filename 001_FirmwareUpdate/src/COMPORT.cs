@@ -75,8 +75,7 @@ namespace FirmwareUpdate
 				var serialPortNames = SerialPort.GetPortNames().Distinct().ToArray();
 
 				// Lost connection: the port was opened, but WMI no longer lists the device.
-				// Dispose runs on another thread, so SerialPort may still be set when the next
-				// check runs.
+				// Dispose clears SerialPort at once and closes the old port on another thread.
 				if (IsOpen && SerialPort.IsOpen && !PortExists(Name))
 				{
 					LogDebugMessage("---Serial connection LOST---\r\n", true);
@@ -188,7 +187,7 @@ namespace FirmwareUpdate
 			var lines = new string[] { input };
 			if ((input.IndexOf('\n') >= 0))
 			{
-				lines = input.Split('\n');
+				lines = input.Replace("\r\n", "\n").Split('\n');
 			}
 			for (int i = 0; i < lines.Length; i++)
 			{
@@ -269,30 +268,31 @@ namespace FirmwareUpdate
 		public void Dispose()
 		{
 			// Closing runs on a separate thread so the caller is not blocked, and the caller
-			// returns before the port is released.
+			// returns before the port is released. That thread closes the port set now: one
+			// opened after this call stays.
 			Thread disposeThread = new Thread(_DisposeOfCOMPort);
-			disposeThread.Start();
+			disposeThread.Start(SerialPort);
+			SerialPort = null;
 		}
-		public void _DisposeOfCOMPort()
+		public void _DisposeOfCOMPort(object port)
 		{
+			SerialPort serialPort = (SerialPort)port;
 			try
 			{
-				if (SerialPort != null)
+				if (serialPort != null)
 				{
-					if (SerialPort.IsOpen)
+					if (serialPort.IsOpen)
 					{
 						try
 						{
-							SerialPort.Close();
+							serialPort.Close();
 						}
 						catch (Exception ex)
 						{
 
 						}
 					}
-					SerialPort.Dispose();
-
-					SerialPort = null;
+					serialPort.Dispose();
 
 					GC.Collect();
 				}

@@ -149,7 +149,7 @@ namespace FirmwareUpdate {
                 username = Properties.Settings.Default["Username"].ToString();
             }
             if (Properties.Settings.Default["Password"] != null) {
-                pword = Properties.Settings.Default["Password"].ToString();
+                pword = Util.UnprotectPassword(Properties.Settings.Default["Password"].ToString());
             }
             if (!string.IsNullOrEmpty(username) && !string.IsNullOrEmpty(pword)) {
                 api.Login(username, pword).ContinueWith(t => {
@@ -188,8 +188,11 @@ namespace FirmwareUpdate {
         private void TmrSyncDevices_Elapsed(object sender, ElapsedEventArgs e) {
             tmrSyncDevices.Stop();
             try {
-                this.SyncPatternSetsWithConnectedDevices();
-            } catch (Exception) {
+                lock (lock_HeartBeat) {     //the heartbeat adds and removes the devices, and syncs a new one
+                    this.SyncPatternSetsWithConnectedDevices();
+                }
+            } catch (Exception ex) {
+                this.LogMessage(string.Format("Pattern set sync failed: {0}", ex.Message));
             }
 
             tmrSyncDevices.Start();
@@ -225,6 +228,8 @@ namespace FirmwareUpdate {
                             DeviceID = device.RegisteredDevice.ID
                         };
                         api.CreateLinkedDevice(connectedDevice);
+                    } else {
+                        device.LastSyncResult = SyncResult.Complete;    //not asked again until the account's data changes
                     }
                 } else if (association == DeviceAssociationStatus.Unknown && !string.IsNullOrEmpty(device.BLUETOOTH_ADDRESS)) {
                     if (MessageBox.Show("This device doesn't appear to be associated with your account. Do you want to link it now?", "Link Device?", MessageBoxButtons.YesNo) == DialogResult.Yes) {
@@ -233,6 +238,8 @@ namespace FirmwareUpdate {
                             Address = device.BLUETOOTH_ADDRESS
                         };
                         api.CreateLinkedDevice(connectedDevice);
+                    } else {
+                        device.LastSyncResult = SyncResult.Complete;
                     }
                 }
             }
@@ -240,22 +247,24 @@ namespace FirmwareUpdate {
 
         private void SyncPatternSetWithDevice(HoopInfo device) {
             device.SyncStatus = SyncStatus.Syncing;
-            if (device.LinkedDevice.PatternSet != null) {
-                PatternSet patternSet = api.GetPatternSet(device.LinkedDevice.PatternSet.ID);
+            try {
+                if (device.LinkedDevice.PatternSet != null) {
+                    PatternSet patternSet = api.GetPatternSet(device.LinkedDevice.PatternSet.ID);
 
-                var deleteErrors = this.DeleteFilesNotPresentInPatternSet(device, patternSet);
-                var downloadErrors = this.DownloadFilesFromPatternSetNotPresentOnDevice(device, patternSet);
+                    var deleteErrors = this.DeleteFilesNotPresentInPatternSet(device, patternSet);
+                    var downloadErrors = this.DownloadFilesFromPatternSetNotPresentOnDevice(device, patternSet);
 
-                var syncErrors = deleteErrors.Concat(downloadErrors);
+                    var syncErrors = deleteErrors.Concat(downloadErrors);
 
-                if (syncErrors.Where(x => x.Type == SyncErrorType.DeleteFailure).Any() || syncErrors.Where(y => y.Type == SyncErrorType.DownloadFailure).Any()) {
-                    device.LastSyncResult = SyncResult.CompleteWithErrors;
-                } else {
-                    device.LastSyncResult = SyncResult.Complete;
+                    if (syncErrors.Where(x => x.Type == SyncErrorType.DeleteFailure).Any() || syncErrors.Where(y => y.Type == SyncErrorType.DownloadFailure).Any()) {
+                        device.LastSyncResult = SyncResult.CompleteWithErrors;
+                    } else {
+                        device.LastSyncResult = SyncResult.Complete;
+                    }
                 }
+            } finally {
+                device.SyncStatus = SyncStatus.Idle;
             }
-
-            device.SyncStatus = SyncStatus.Idle;
         }
 
         private List<SyncError> DownloadFilesFromPatternSetNotPresentOnDevice(HoopInfo device, PatternSet patternSet) {
@@ -360,17 +369,17 @@ namespace FirmwareUpdate {
                 var registeredDeviceMatchesSerial = registeredDevices.SingleOrDefault(x => ((x.Serial ?? "").ToUpper() == (hoop.SERIAL ?? "").ToUpper()));
 
                 if (linkedDeviceMatchesBLEAddress != null && registeredDeviceMatchesSerial != null) {
-                    messages.Add(string.Format("Device '{1}' ({0}) matched a linked device ({1}) and a registered device ({2}) associated with your account.",
+                    messages.Add(string.Format("Device '{1}' ({0}) matched a linked device ({2}) and a registered device ({3}) associated with your account.",
                                 hoop.DriveInfo.Name, hoop.DriveInfo.VolumeLabel, linkedDeviceMatchesBLEAddress.Name, registeredDeviceMatchesSerial.Name));
                     hoop.RegisteredDevice = registeredDeviceMatchesSerial;
                     hoop.LinkedDevice = linkedDeviceMatchesBLEAddress;
                     return DeviceAssociationStatus.RegisteredAndLinked;
                 } else if (linkedDeviceMatchesBLEAddress != null) {
-                    messages.Add(string.Format("Device '{1}' ({0}) matched a linked device ({1}) associated with your account.", hoop.DriveInfo.Name, hoop.DriveInfo.VolumeLabel, linkedDeviceMatchesBLEAddress.Name));
+                    messages.Add(string.Format("Device '{1}' ({0}) matched a linked device ({2}) associated with your account.", hoop.DriveInfo.Name, hoop.DriveInfo.VolumeLabel, linkedDeviceMatchesBLEAddress.Name));
                     hoop.LinkedDevice = linkedDeviceMatchesBLEAddress;
                     return DeviceAssociationStatus.LinkedOnly;
                 } else if (registeredDeviceMatchesSerial != null) {
-                    messages.Add(string.Format("Device '{1}' ({0}) matched a registered device ({1}) associated with your account but is not yet linked for automatic updates.",
+                    messages.Add(string.Format("Device '{1}' ({0}) matched a registered device ({2}) associated with your account but is not yet linked for automatic updates.",
                                 hoop.DriveInfo.Name, hoop.DriveInfo.VolumeLabel, registeredDeviceMatchesSerial.Name));
                     hoop.RegisteredDevice = registeredDeviceMatchesSerial;
                     return DeviceAssociationStatus.RegisteredOnly;
@@ -493,7 +502,7 @@ namespace FirmwareUpdate {
                                     _UpdateOrder = UpdateOrder.ConfigureFirstThenUpdateFirmware;
                                 }
                                 if (wizard.Model == null) {
-                                    this.wizard.ShowDialog();
+                                    this.BeginInvoke(new Action(() => this.wizard.ShowDialog()));   //on the window's thread, without holding the heartbeat
                                 } else {
                                     this.UpdateHoopConfiguration(wizard.Model, this.Hoop);
                                 }
@@ -502,7 +511,7 @@ namespace FirmwareUpdate {
                                     _UpdateOrder = UpdateOrder.UpdateFirmwareThenConfigure;
                                 }
                                 if (wizard.Visible != true) {
-                                    wizard.ShowDialog();
+                                    this.BeginInvoke(new Action(() => wizard.ShowDialog()));
                                 }
                             }
                         }
@@ -783,10 +792,11 @@ namespace FirmwareUpdate {
                     this.LogMessage("Bootloader found. Performing firmware update...");
 
                     string file = updateFileName;
-                    this.LogMessage(this.PerformUpdate(file));
-                    firmwareUpdateStatus = FirmwareUpdateStatus.Success;
+                    List<string> updateMessages = this.PerformUpdate(file);
+                    this.LogMessage(updateMessages);
+                    firmwareUpdateStatus = updateMessages.Any(x => x.StartsWith("Update SUCCESSFUL!")) ? FirmwareUpdateStatus.Success : FirmwareUpdateStatus.Failed;
 
-                    if (_UpdateOrder == UpdateOrder.UpdateFirmwareThenConfigure) {
+                    if (_UpdateOrder == UpdateOrder.UpdateFirmwareThenConfigure && firmwareUpdateStatus == FirmwareUpdateStatus.Success) {
                         this.LogMessage("Configuring hoop... Please do not unplug or turn off your hoop. We're almost done!");
                     }
                 } else {
@@ -1255,7 +1265,7 @@ namespace FirmwareUpdate {
             p11.StartInfo.UseShellExecute = false;
             p11.StartInfo.RedirectStandardOutput = true;
             p11.StartInfo.FileName = "avr32-objcopy";
-            p11.StartInfo.Arguments = "-O ihex \"" + file.Replace("\"", "") + "\" \"" + file.Replace("elf", "hex").Replace("\"", "") + "\"";
+            p11.StartInfo.Arguments = "-O ihex \"" + file.Replace("\"", "") + "\" \"" + file.Replace(".elf", ".hex").Replace("\"", "") + "\"";
             p11.StartInfo.CreateNoWindow = true;
             p11.StartInfo.RedirectStandardOutput = true;
             p11.StartInfo.RedirectStandardError = true;
@@ -1272,8 +1282,7 @@ namespace FirmwareUpdate {
         }
 
         public int getOSArchitecture() {
-            string pa = Environment.GetEnvironmentVariable("PROCESSOR_ARCHITECTURE");
-            return ((String.IsNullOrEmpty(pa) || String.Compare(pa, 0, "x86", 0, 3, true) == 0) ? 32 : 64);
+            return Environment.Is64BitOperatingSystem ? 64 : 32;     //the Windows, not this process (32-bit on 64-bit Windows)
         }
 
         public bool CheckIfDriversInstalled() {
