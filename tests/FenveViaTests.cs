@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using FenveVia;
 using PatternLibrary.Models;
@@ -34,6 +35,27 @@ namespace Tests
             Assert.False(api.LoginSynchronous("Nobody", "any"));
             Assert.False(api.IsLoggedIn);
             Assert.False(authenticated);
+        }
+
+        /// <summary>
+        /// The context of a UI thread that LoginSynchronous blocks: what is posted to it never runs.
+        /// </summary>
+        class BlockedThreadContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state) { }
+        }
+
+        [Fact]
+        public void LoginSynchronousReturnsOnAThreadWithASynchronizationContext()
+        {
+            bool loggedIn = false;
+            var thread = new Thread(() =>
+            {
+                SynchronizationContext.SetSynchronizationContext(new BlockedThreadContext());
+                loggedIn = new MelvaLor().LoginSynchronous("SampleUser", "any");
+            }) { IsBackground = true };
+            thread.Start();
+            Assert.True(thread.Join(20000) && loggedIn);
         }
 
         [Fact]

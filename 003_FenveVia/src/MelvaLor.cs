@@ -83,12 +83,12 @@ namespace FenveVia
                 {
                     // The credentials go in the JSON request body as an object with "username" and
                     // "password" properties, not in the query string.
-                    var loginResponse = await client.PostAsJsonAsync($"{loginEndPoint}", queryParams);
+                    var loginResponse = await client.PostAsJsonAsync($"{loginEndPoint}", queryParams).ConfigureAwait(false);
                     // A non-success status throws here and lands in the catch, so the token,
                     // cookie and user id keep their earlier values and Authenticated is not
                     // raised.
                     loginResponse.EnsureSuccessStatusCode();
-                    String content = await loginResponse.Content.ReadAsStringAsync();
+                    String content = await loginResponse.Content.ReadAsStringAsync().ConfigureAwait(false);
 
                     var loginModel = JsonConvert.DeserializeObject<LoginFenveViaResponse>(content);
                     token = loginModel.token;
@@ -117,7 +117,8 @@ namespace FenveVia
         /// <returns>true on success, false on failure</returns>
         public bool LoginSynchronous(String username, String password)
         {
-            // Blocks the calling thread until Login finishes. Login catches its own exceptions, so
+            // Blocks the calling thread until Login finishes; Login's awaits do not resume on this
+            // thread, so a UI thread does not deadlock. Login catches its own exceptions, so
             // this returns false on failure rather than throwing an AggregateException.
             return Login(username, password).Result;
         }
@@ -136,8 +137,8 @@ namespace FenveVia
                 {
                     // No status check here, unlike Login. An error response body is handed to the
                     // deserializer as if it were a device list.
-                    var response = await client.GetAsync($"{endpoint}?token={token}");
-                    String content = await response.Content.ReadAsStringAsync();
+                    var response = await client.GetAsync($"{endpoint}?token={token}").ConfigureAwait(false);
+                    String content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
 
                     // Return list
                     var deserializedResponse = JsonConvert.DeserializeObject<List<Device>>(content);
@@ -164,8 +165,8 @@ namespace FenveVia
             {
                 try
                 {
-                    var response = await client.GetAsync($"{endpoint}?token={token}");
-                    String content = await response.Content.ReadAsStringAsync();
+                    var response = await client.GetAsync($"{endpoint}?token={token}").ConfigureAwait(false);
+                    String content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
 
                     var deserializedResponse = JsonConvert.DeserializeObject<List<ConnectedDevice>>(content);
                     return deserializedResponse;
@@ -201,10 +202,10 @@ namespace FenveVia
                         $"{endpoint}?token={token}",
                         device
                     ).Result;
+                    // A refused creation throws here, like a failed Login, and is rethrown below.
+                    response.EnsureSuccessStatusCode();
 
                     string result = response.Content.ReadAsStringAsync().Result;
-                    // Whatever the server returns is deserialized as-is; an error body may produce
-                    // a partly filled object instead of an exception.
                     connectedDevice = JsonConvert.DeserializeObject<ConnectedDevice>(result);
                 }
                 catch (Exception)
