@@ -142,8 +142,7 @@ namespace Tests
                 FirmwareUpdaterWindow.WaitFor(() => window.Log.Contains("---FenveVia user 'SampleUser' successfully logged in---"));
                 Assert.Contains("---FenveVia user 'Nobody' failed to log in. Syncing will be disabled--", window.Log);
                 Assert.True(window.Form.api.IsLoggedIn);
-                var saved = (System.Configuration.ApplicationSettingsBase)typeof(FirmwareUpdater).Assembly.GetType("FirmwareUpdate.Properties.Settings").GetProperty("Default").GetValue(null);
-                Assert.DoesNotContain("secret", (string)saved["Password"]);
+                Assert.DoesNotContain("secret", (string)FirmwareUpdaterWindow.Settings["Password"]);
             }
             using (var window = new FirmwareUpdaterWindow(keepSavedAccount: true))
             {

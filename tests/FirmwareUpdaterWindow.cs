@@ -66,9 +66,8 @@ namespace Tests
         {
             if (!keepSavedAccount)
             {
-                var settings = (ApplicationSettingsBase)typeof(FirmwareUpdater).Assembly.GetType("FirmwareUpdate.Properties.Settings").GetProperty("Default").GetValue(null);
-                settings["Username"] = settings["Password"] = "";
-                settings.Save();
+                Settings["Username"] = Settings["Password"] = "";
+                Settings.Save();
             }
             Environment.CurrentDirectory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
             Util.FirmwareUpdaterInstance = null;
@@ -81,6 +80,14 @@ namespace Tests
             Form = Util.FirmwareUpdaterInstance;
             // Load has run once the status check has set the status line and the update check has logged.
             WaitFor(() => Control<Label>("lblHoopStatus").Text.StartsWith("Device Status: ") && Log.Contains("Checking for updates..."));
+        }
+
+        /// <summary>
+        /// The FirmwareUpdater's user settings (Properties.Settings.Default).
+        /// </summary>
+        public static ApplicationSettingsBase Settings
+        {
+            get { return (ApplicationSettingsBase)typeof(FirmwareUpdater).Assembly.GetType("FirmwareUpdate.Properties.Settings").GetProperty("Default").GetValue(null); }
         }
 
         public static void WaitFor(Func<bool> condition, int seconds = 30)
