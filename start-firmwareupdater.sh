@@ -21,7 +21,7 @@ if [ -z "$DISPLAY" ]; then
     export DISPLAY=:99
 fi
 
-dotnet build 001_FirmwareUpdate/src -nologo -v q
-cd 001_FirmwareUpdate/src/bin/Debug/net48
+dotnet build FirmwareUpdate/src -nologo -v q
+cd FirmwareUpdate/src/bin/Debug/net48
 echo "FirmwareUpdater on display $DISPLAY"
 exec mono FirmwareUpdate.exe

@@ -1,6 +1,6 @@
 #!/bin/bash
 # Builds and starts PatternLibrary on 127.0.0.1: s3rver (the S3 stand-in in stubs/s3rver),
-# fastcgi-mono-server4 running the web root 002_PatternLibrary/src, and nginx in front of it.
+# fastcgi-mono-server4 running the web root PatternLibrary/src, and nginx in front of it.
 # Their PIDs go to $PATTERNLIBRARY_RUN/*.pid (stop: kill $(cat $PATTERNLIBRARY_RUN/*.pid)).
 set -e
 cd "$(dirname "$0")"
@@ -9,12 +9,12 @@ RUN=${PATTERNLIBRARY_RUN:-/tmp/patternlibrary}
 PORT=${PATTERNLIBRARY_PORT:-8090}
 mkdir -p "$RUN/s3" "$RUN/nginx"
 
-dotnet build 002_PatternLibrary/src -nologo -v q
+dotnet build PatternLibrary/src -nologo -v q
 [ -d stubs/s3rver/node_modules ] || (cd stubs/s3rver && npm install --no-audit --no-fund)
 
 stubs/s3rver/node_modules/.bin/s3rver -d "$RUN/s3" -a 127.0.0.1 -p 4568 --silent --configure-bucket patternlibrary > "$RUN/s3rver.log" 2>&1 &
 echo $! > "$RUN/s3rver.pid"
-fastcgi-mono-server4 /applications=/:"$ROOT/002_PatternLibrary/src/" /socket=tcp:127.0.0.1:9000 > "$RUN/fastcgi.log" 2>&1 &
+fastcgi-mono-server4 /applications=/:"$ROOT/PatternLibrary/src/" /socket=tcp:127.0.0.1:9000 > "$RUN/fastcgi.log" 2>&1 &
 echo $! > "$RUN/fastcgi.pid"
 cat > "$RUN/nginx/nginx.conf" <<EOF
 daemon off;
@@ -27,7 +27,7 @@ http {
     fastcgi_temp_path $RUN/nginx;
     server {
         listen 127.0.0.1:$PORT;
-        root $ROOT/002_PatternLibrary/src;
+        root $ROOT/PatternLibrary/src;
         location / {
             fastcgi_pass 127.0.0.1:9000;
             include /etc/nginx/fastcgi_params;

@@ -68,7 +68,7 @@ namespace Tests
         /// </summary>
         public static long AddOtherUsersConnectedDevice()
         {
-            string database = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "002_PatternLibrary", "src", "App_Data", "PatternLibrary.sqlite");
+            string database = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "PatternLibrary", "src", "App_Data", "PatternLibrary.sqlite");
             using (var connection = new SQLiteConnection("Data Source=" + database + ";Foreign Keys=True"))
             {
                 connection.Open();
