@@ -27,7 +27,6 @@ namespace FirmwareUpdate
 		private SerialMessage lastMessage;
 		private void Port_ErrorReceived(object sender, System.IO.Ports.SerialErrorReceivedEventArgs e)
 		{
-			var port = (SerialPort)sender;
 		}
 		public delegate void LogMessageDelegate(object sender, LogMessageParameters logMessageParameters);
 
@@ -61,7 +60,7 @@ namespace FirmwareUpdate
 				LogDebugMessage(string.Format("{0}: {1}", msg.Timestamp, msg.Message));
 				return;
 			}
-			LogDebugMessage(string.Format("{1}", msg.Timestamp, msg.Message));
+			LogDebugMessage(msg.Message);
 		}
 		public delegate void MessageReceivedDelegate(object sender, SerialMessage message);
 		public event EventHandler<SerialMessage> MessageReceivedEvent;
@@ -95,7 +94,7 @@ namespace FirmwareUpdate
 				// otherwise false is returned without searching.
 				if (string.IsNullOrEmpty(Name) || !IsOpen)
 				{
-					string FoundDVTPort = "";
+					string foundPortName = "";
 					string foundCaption = "";
 					string foundPNPDeviceID = "";
 					using (var searcher = new ManagementObjectSearcher("SELECT * FROM WIN32_SerialPort"))
@@ -112,7 +111,7 @@ namespace FirmwareUpdate
 							// left empty.
 							if ((deviceId != null && caption.StartsWith("FenveVia COM Port")) || (pnpDeviceId.Contains("PID_2442") || pnpDeviceId.Contains("PID_2111")))
 							{
-								FoundDVTPort = deviceId;
+								foundPortName = deviceId;
 								foundCaption = caption;
 								foundPNPDeviceID = pnpDeviceId;
 								break;
@@ -120,7 +119,7 @@ namespace FirmwareUpdate
 						}
 					}
 
-					Name = FoundDVTPort;
+					Name = foundPortName;
 					Caption = foundCaption;
 					PNPDeviceID = foundPNPDeviceID;
 
@@ -130,7 +129,7 @@ namespace FirmwareUpdate
 					}
 					// Returns true whenever a port was found, even if opening it failed; IsOpen
 					// holds the open state.
-					return !string.IsNullOrEmpty(FoundDVTPort);
+					return !string.IsNullOrEmpty(foundPortName);
 				}
 			}
 			catch (Exception ex)
@@ -146,20 +145,19 @@ namespace FirmwareUpdate
 
 		public void OpenCOMPort()
 		{
-			var port = this;
-			if (string.IsNullOrEmpty(port.Name))
+			if (string.IsNullOrEmpty(Name))
 			{
 				LogMessage("Cannot open serial port. Not found.");
 				return;
 			}
-			if (!port.IsOpen || (port.SerialPort != null && !port.SerialPort.IsOpen))
+			if (!IsOpen || (SerialPort != null && !SerialPort.IsOpen))
 			{
 				// Always a new SerialPort at 115200 baud with DTR and RTS off. The old instance is
 				// not closed here.
-				SerialPort serialPort = new System.IO.Ports.SerialPort(port.Name, 115200);
+				SerialPort serialPort = new System.IO.Ports.SerialPort(Name, 115200);
 				serialPort.DtrEnable = false;
 				serialPort.RtsEnable = false;
-				port.SerialPort = serialPort;
+				SerialPort = serialPort;
 				serialPort.ErrorReceived += Port_ErrorReceived;
 				if (serialPort.IsOpen)
 				{
@@ -168,15 +166,15 @@ namespace FirmwareUpdate
 				try
 				{
 					serialPort.Open();
-					port.IsOpen = true;
-					LogMessage(string.Format("Serial port {0} opened successfully!", port.Name));
+					IsOpen = true;
+					LogMessage(string.Format("Serial port {0} opened successfully!", Name));
 					LogDebugMessage("---Serial connection OPENED---\r\n", true);
 					// Start reading...
 					ReadSerial(serialPort);
 				}
 				catch (Exception ex)
 				{
-					port.IsOpen = false;
+					IsOpen = false;
 					LogMessage(ex.Message);
 				}
 			}
