@@ -497,7 +497,7 @@ namespace FirmwareUpdate {
                             //check to see if we need to prompt for hoop configuration
                             this.Hoop.Status = HoopStatusInfo.MASS_STORAGE;
 
-                            if (this.Hoop.SupportsNonVolatileConfiguration && this.Hoop.LED_TYPE == 0) {
+                            if (this.Hoop.SupportsNonVolatileConfiguration && this.Hoop.LED_TYPE == LedType.NotConfigured) {
                                 if (_UpdateOrder == UpdateOrder.NoSpecifiedOrder) {
                                     _UpdateOrder = UpdateOrder.ConfigureFirstThenUpdateFirmware;
                                 }
@@ -542,8 +542,8 @@ namespace FirmwareUpdate {
 
         private void CheckForNewOrDisconnectedDevices() {
             try {
-                List<DriveInfo> ddevices = DriveMonitor.GetFormattedDevices();
-                foreach (var device in ddevices) {
+                List<DriveInfo> formattedDevices = DriveMonitor.GetFormattedDevices();
+                foreach (var device in formattedDevices) {
                     if (!(this.IdentifiedDevices.Where(x => x.DriveInfo.Name == device.Name).Any())) {
                         //This is a new device
                         var newHoop = new HoopInfo() { DriveInfo = device };
@@ -556,7 +556,7 @@ namespace FirmwareUpdate {
                 }
 
                 foreach (var device in this.IdentifiedDevices.ToList()) {
-                    if (!ddevices.Where(x => x.Name == device.DriveInfo.Name).Any()) {
+                    if (!formattedDevices.Where(x => x.Name == device.DriveInfo.Name).Any()) {
                         //This device is no longer connected
                         this.IdentifiedDevices.Remove(device);
                         if (DeviceDisconnected != null) {
@@ -584,7 +584,7 @@ namespace FirmwareUpdate {
         }
 
         private void wizard_FormClosed(object sender, FormClosedEventArgs e) {
-            HoopConfigModel Model = ((ConfigurationWizard)(sender)).Model;
+            HoopConfigModel Model = ((ConfigurationWizard)sender).Model;
             if (Model != null) {
                 if (this.Hoop.SupportsNonVolatileConfiguration) {
                     this.UpdateHoopConfiguration(Model, this.Hoop);
@@ -637,8 +637,7 @@ namespace FirmwareUpdate {
 
         private void SetUpdateButtonStatus() {
             if (btnUpdate.InvokeRequired) {
-                SetUpdateButtonStatusDelegate ssl = new SetUpdateButtonStatusDelegate(SetUpdateButtonStatus);
-                btnUpdate.Invoke(ssl);
+                btnUpdate.Invoke(new SetUpdateButtonStatusDelegate(SetUpdateButtonStatus));
             } else {
                 if (this.Hoop.Status == HoopStatusInfo.WAITING_FOR_CONFIGURATION_TO_COMPLETE) {
                     btnUpdate.Enabled = false;
@@ -656,8 +655,7 @@ namespace FirmwareUpdate {
 
         private void UpdateHoopStatusLabel(string label) {
             if (lblHoopStatus.InvokeRequired) {
-                UpdateHoopStatusLabelDelegate ssl = new UpdateHoopStatusLabelDelegate(UpdateHoopStatusLabel);
-                lblHoopStatus.Invoke(ssl, new object[] { label });
+                lblHoopStatus.Invoke(new UpdateHoopStatusLabelDelegate(UpdateHoopStatusLabel), new object[] { label });
             } else {
                 lblHoopStatus.Text = label;
             }
@@ -791,8 +789,7 @@ namespace FirmwareUpdate {
                 if (DriveMonitor.GetBootloaderDevices().Count > 0) {
                     this.LogMessage("Bootloader found. Performing firmware update...");
 
-                    string file = updateFileName;
-                    List<string> updateMessages = this.PerformUpdate(file);
+                    List<string> updateMessages = this.PerformUpdate(updateFileName);
                     this.LogMessage(updateMessages);
                     firmwareUpdateStatus = updateMessages.Any(x => x.StartsWith("Update SUCCESSFUL!")) ? FirmwareUpdateStatus.Success : FirmwareUpdateStatus.Failed;
 
@@ -1001,8 +998,7 @@ namespace FirmwareUpdate {
 
         private void RefreshFirmwareList() {
             if (lstFiles.InvokeRequired) {
-                RefreshFirmwareListDelegate ssl = new RefreshFirmwareListDelegate(RefreshFirmwareList);
-                lstFiles.Invoke(ssl);
+                lstFiles.Invoke(new RefreshFirmwareListDelegate(RefreshFirmwareList));
             } else {
                 lstFiles.Items.Clear();
 
@@ -1040,8 +1036,7 @@ namespace FirmwareUpdate {
 
         private void AddUpdateToList(UpdateInfo updateInfo) {
             if (lstFiles.InvokeRequired) {
-                AddUpdateToListDelegate ssl = new AddUpdateToListDelegate(AddUpdateToList);
-                lstFiles.Invoke(ssl, new object[] { updateInfo });
+                lstFiles.Invoke(new AddUpdateToListDelegate(AddUpdateToList), new object[] { updateInfo });
             } else {
                 ListViewItem item = new ListViewItem();
                 item.Tag = updateInfo;                      //store a reference to this update
@@ -1054,8 +1049,7 @@ namespace FirmwareUpdate {
 
         private void SetSelectedUpdate(int x) {
             if (lstFiles.InvokeRequired) {
-                SetSelectedUpdateDelegate ssl = new SetSelectedUpdateDelegate(SetSelectedUpdate);
-                lstFiles.Invoke(ssl, new object[] { x });
+                lstFiles.Invoke(new SetSelectedUpdateDelegate(SetSelectedUpdate), new object[] { x });
             } else {
                 lstFiles.Items[x].Selected = true;
             }
@@ -1071,19 +1065,19 @@ namespace FirmwareUpdate {
 
             //Make sure the directories don't exist before overwriting them
             if (Directory.Exists(outputDirectoryName)) {
-                Directory.Delete("Windows7", true);
+                Directory.Delete(outputDirectoryName, true);
             }
 
             if (Directory.Exists(outputDirectoryName_SignedDrivers)) {
-                Directory.Delete("Windows7_Signed", true);
+                Directory.Delete(outputDirectoryName_SignedDrivers, true);
             }
 
             if (Directory.Exists(outputDirectoryName_WindowsXP)) {
-                Directory.Delete("WindowsXP", true);
+                Directory.Delete(outputDirectoryName_WindowsXP, true);
             }
 
             if (Directory.Exists(outputDirectoryName_OriginalFiles)) {
-                Directory.Delete("OriginalFiles", true);
+                Directory.Delete(outputDirectoryName_OriginalFiles, true);
             }
 
             //Sometimes these take a moment to delete, so we wait to make sure they are deleted
@@ -1128,7 +1122,7 @@ namespace FirmwareUpdate {
 
                     var buffer = new byte[4096];
                     int bytesRead;
-                    while ((bytesRead = inputFile.Read(buffer, 0, 4096)) > 0) {
+                    while ((bytesRead = inputFile.Read(buffer, 0, buffer.Length)) > 0) {
                         outputFile.Write(buffer, 0, bytesRead);
                     }
                     outputFile.Close();
@@ -1155,18 +1149,18 @@ namespace FirmwareUpdate {
                 messages.Add(TrimBlankLines(results));
 
             //Erase
-            Process p1 = new Process();
-            p1.StartInfo.UseShellExecute = false;
-            p1.StartInfo.RedirectStandardOutput = true;
-            p1.StartInfo.FileName = "DFU-programmer.exe";
-            p1.StartInfo.Arguments = "at32uc3b1256 erase";
-            p1.StartInfo.CreateNoWindow = true;
-            p1.StartInfo.RedirectStandardOutput = true;
-            p1.StartInfo.RedirectStandardError = true;
-            p1.Start();
-            p1.WaitForExit();
-            errors = p1.StandardError.ReadToEnd();
-            results = p1.StandardOutput.ReadToEnd();
+            Process eraseProcess = new Process();
+            eraseProcess.StartInfo.UseShellExecute = false;
+            eraseProcess.StartInfo.RedirectStandardOutput = true;
+            eraseProcess.StartInfo.FileName = "DFU-programmer.exe";
+            eraseProcess.StartInfo.Arguments = "at32uc3b1256 erase";
+            eraseProcess.StartInfo.CreateNoWindow = true;
+            eraseProcess.StartInfo.RedirectStandardOutput = true;
+            eraseProcess.StartInfo.RedirectStandardError = true;
+            eraseProcess.Start();
+            eraseProcess.WaitForExit();
+            errors = eraseProcess.StandardError.ReadToEnd();
+            results = eraseProcess.StandardOutput.ReadToEnd();
             if (!string.IsNullOrEmpty(results))
                 messages.Add(TrimBlankLines(results));
             if (!string.IsNullOrEmpty(errors))
@@ -1180,16 +1174,16 @@ namespace FirmwareUpdate {
                 file = file.ToLower().Replace(".elf", ".hex");
             }
 
-            Process p3 = new Process() { StartInfo = { UseShellExecute = false, RedirectStandardOutput = true, FileName = "DFU-programmer.exe" } };
-            p3.StartInfo.Arguments = "at32uc3b1256 flash --suppress-bootloader-mem \"" + file.Replace("\"", "") + "\"";
-            p3.StartInfo.CreateNoWindow = true;
-            p3.StartInfo.RedirectStandardOutput = true;
-            p3.StartInfo.RedirectStandardError = true;
-            p3.Start();
-            p3.WaitForExit();
+            Process flashProcess = new Process() { StartInfo = { UseShellExecute = false, RedirectStandardOutput = true, FileName = "DFU-programmer.exe" } };
+            flashProcess.StartInfo.Arguments = "at32uc3b1256 flash --suppress-bootloader-mem \"" + file.Replace("\"", "") + "\"";
+            flashProcess.StartInfo.CreateNoWindow = true;
+            flashProcess.StartInfo.RedirectStandardOutput = true;
+            flashProcess.StartInfo.RedirectStandardError = true;
+            flashProcess.Start();
+            flashProcess.WaitForExit();
             results = errors = "";
-            errors = p3.StandardError.ReadToEnd();
-            results = p3.StandardOutput.ReadToEnd();
+            errors = flashProcess.StandardError.ReadToEnd();
+            results = flashProcess.StandardOutput.ReadToEnd();
             if (!string.IsNullOrEmpty(results))
                 messages.Add(TrimBlankLines(results));
             if (!string.IsNullOrEmpty(errors))
@@ -1208,37 +1202,37 @@ namespace FirmwareUpdate {
                 //Restart MCU and start code execution
                 messages.Add("Update SUCCESSFUL!\r\nRestarting Hoop...\r\n");
                 this.Hoop.Status = HoopStatusInfo.RESTARTING;
-                Process p4 = new Process();
-                p4.StartInfo.UseShellExecute = false;
-                p4.StartInfo.RedirectStandardOutput = true;
-                p4.StartInfo.FileName = "DFU-programmer.exe";
-                p4.StartInfo.Arguments = "at32uc3b1256 reset";
-                p4.StartInfo.CreateNoWindow = true;
-                p4.StartInfo.RedirectStandardOutput = true;
-                p4.StartInfo.RedirectStandardError = true;
-                p4.Start();
-                p4.WaitForExit();
+                Process resetProcess = new Process();
+                resetProcess.StartInfo.UseShellExecute = false;
+                resetProcess.StartInfo.RedirectStandardOutput = true;
+                resetProcess.StartInfo.FileName = "DFU-programmer.exe";
+                resetProcess.StartInfo.Arguments = "at32uc3b1256 reset";
+                resetProcess.StartInfo.CreateNoWindow = true;
+                resetProcess.StartInfo.RedirectStandardOutput = true;
+                resetProcess.StartInfo.RedirectStandardError = true;
+                resetProcess.Start();
+                resetProcess.WaitForExit();
                 results = errors = "";
-                errors = p4.StandardError.ReadToEnd();
-                results = p4.StandardOutput.ReadToEnd();
+                errors = resetProcess.StandardError.ReadToEnd();
+                results = resetProcess.StandardOutput.ReadToEnd();
                 if (!string.IsNullOrEmpty(results))
                     messages.Add(TrimBlankLines(results));
                 if (!string.IsNullOrEmpty(errors))
                     messages.Add(TrimBlankLines(errors));
 
-                Process p5 = new Process();
-                p5.StartInfo.UseShellExecute = false;
-                p5.StartInfo.RedirectStandardOutput = true;
-                p5.StartInfo.FileName = "DFU-programmer.exe";
-                p5.StartInfo.Arguments = "at32uc3b1256 start";
-                p5.StartInfo.CreateNoWindow = true;
-                p5.StartInfo.RedirectStandardOutput = true;
-                p5.StartInfo.RedirectStandardError = true;
-                p5.Start();
-                p5.WaitForExit();
+                Process startProcess = new Process();
+                startProcess.StartInfo.UseShellExecute = false;
+                startProcess.StartInfo.RedirectStandardOutput = true;
+                startProcess.StartInfo.FileName = "DFU-programmer.exe";
+                startProcess.StartInfo.Arguments = "at32uc3b1256 start";
+                startProcess.StartInfo.CreateNoWindow = true;
+                startProcess.StartInfo.RedirectStandardOutput = true;
+                startProcess.StartInfo.RedirectStandardError = true;
+                startProcess.Start();
+                startProcess.WaitForExit();
                 results = errors = "";
-                errors = p5.StandardError.ReadToEnd();
-                results = p5.StandardOutput.ReadToEnd();
+                errors = startProcess.StandardError.ReadToEnd();
+                results = startProcess.StandardOutput.ReadToEnd();
             } else {
                 messages.Add("Update FAILED. Please ensure the hoop is on and plugged in and try again or contact support@vendor.example for assistance.\r\n");
             }
@@ -1261,19 +1255,19 @@ namespace FirmwareUpdate {
 
             results = errors = "";
 
-            Process p11 = new Process();
-            p11.StartInfo.UseShellExecute = false;
-            p11.StartInfo.RedirectStandardOutput = true;
-            p11.StartInfo.FileName = "avr32-objcopy";
-            p11.StartInfo.Arguments = "-O ihex \"" + file.Replace("\"", "") + "\" \"" + file.Replace(".elf", ".hex").Replace("\"", "") + "\"";
-            p11.StartInfo.CreateNoWindow = true;
-            p11.StartInfo.RedirectStandardOutput = true;
-            p11.StartInfo.RedirectStandardError = true;
-            p11.Start();
-            p11.WaitForExit();
+            Process objcopyProcess = new Process();
+            objcopyProcess.StartInfo.UseShellExecute = false;
+            objcopyProcess.StartInfo.RedirectStandardOutput = true;
+            objcopyProcess.StartInfo.FileName = "avr32-objcopy";
+            objcopyProcess.StartInfo.Arguments = "-O ihex \"" + file.Replace("\"", "") + "\" \"" + file.Replace(".elf", ".hex").Replace("\"", "") + "\"";
+            objcopyProcess.StartInfo.CreateNoWindow = true;
+            objcopyProcess.StartInfo.RedirectStandardOutput = true;
+            objcopyProcess.StartInfo.RedirectStandardError = true;
+            objcopyProcess.Start();
+            objcopyProcess.WaitForExit();
             results = errors = "";
-            errors = p11.StandardError.ReadToEnd();
-            results = p11.StandardOutput.ReadToEnd();
+            errors = objcopyProcess.StandardError.ReadToEnd();
+            results = objcopyProcess.StandardOutput.ReadToEnd();
             if (!string.IsNullOrEmpty(results))
                 messages.Add(TrimBlankLines(results));
             if (!string.IsNullOrEmpty(errors))
@@ -1326,7 +1320,7 @@ namespace FirmwareUpdate {
                 System.Environment.CurrentDirectory = di_XP.FullName;
                 string installDriversCommandLine = System.IO.File.ReadAllText("InstallDrivers.bat");
                 installDriversCommandLine = installDriversCommandLine.Replace("%PATH%", Environment.CurrentDirectory);
-                installDriversCommandLine = installDriversCommandLine.Replace("%ARCHITECTURE%", (architecture == 32 ? "86" : "64").ToString());
+                installDriversCommandLine = installDriversCommandLine.Replace("%ARCHITECTURE%", (architecture == 32 ? "86" : "64"));
                 System.IO.File.WriteAllText("InstallDrivers.bat", installDriversCommandLine);
                 List<string> results = FenveVia.ProcessUtil.LaunchProcess("InstallDrivers.bat", "", ref success);
                 messages.Add(string.Join("\n", results.ToArray()));
@@ -1337,7 +1331,7 @@ namespace FirmwareUpdate {
                     messages.Add("Installing drivers for " + osInfo.VersionString + " x" + architecture);
                     string installDriversCommandLine = System.IO.File.ReadAllText("InstallDrivers.bat");
                     installDriversCommandLine = installDriversCommandLine.Replace("%PATH%", Environment.CurrentDirectory);
-                    installDriversCommandLine = installDriversCommandLine.Replace("%ARCHITECTURE%", (architecture == 32 ? "86" : "64").ToString());
+                    installDriversCommandLine = installDriversCommandLine.Replace("%ARCHITECTURE%", (architecture == 32 ? "86" : "64"));
                     System.IO.File.WriteAllText("InstallDrivers.bat", installDriversCommandLine);
                     List<string> results = FenveVia.ProcessUtil.LaunchProcess("InstallDrivers.bat", "", ref success);
                     messages.Add(string.Join("\n", results.ToArray()));
@@ -1347,7 +1341,7 @@ namespace FirmwareUpdate {
                     messages.Add("Installing drivers for " + osInfo.VersionString + " x" + architecture);
                     string installDriversCommandLine = System.IO.File.ReadAllText("InstallDrivers.bat");
                     installDriversCommandLine = installDriversCommandLine.Replace("%PATH%", Environment.CurrentDirectory);
-                    installDriversCommandLine = installDriversCommandLine.Replace("%ARCHITECTURE%", (architecture == 32 ? "86" : "64").ToString());
+                    installDriversCommandLine = installDriversCommandLine.Replace("%ARCHITECTURE%", (architecture == 32 ? "86" : "64"));
                     System.IO.File.WriteAllText("InstallDrivers.bat", installDriversCommandLine);
                     List<string> results = FenveVia.ProcessUtil.LaunchProcess("InstallDrivers.bat", "", ref success);
                     messages.Add(string.Join("\n", results.ToArray()));
@@ -1366,8 +1360,7 @@ namespace FirmwareUpdate {
 
         public void LogMessage(string msg) {
             if (this.InvokeRequired) {
-                LogMessageDelegate del = new LogMessageDelegate(LogMessage);
-                this.Invoke(del, new object[] { msg });
+                this.Invoke(new LogMessageDelegate(LogMessage), new object[] { msg });
                 return;
             }
 
