@@ -73,9 +73,9 @@ namespace FenveVia
             // Note this method is async
             String loginEndPoint = GetApiURL("/User/Login");
                 
-            Dictionary<string, string> queryParams = new Dictionary<string, string>();
-            queryParams.Add("username", username);
-            queryParams.Add("password", password);
+            Dictionary<string, string> credentials = new Dictionary<string, string>();
+            credentials.Add("username", username);
+            credentials.Add("password", password);
 
             using (var client = new HttpClient())
             {
@@ -83,7 +83,7 @@ namespace FenveVia
                 {
                     // The credentials go in the JSON request body as an object with "username" and
                     // "password" properties, not in the query string.
-                    var loginResponse = await client.PostAsJsonAsync($"{loginEndPoint}", queryParams).ConfigureAwait(false);
+                    var loginResponse = await client.PostAsJsonAsync(loginEndPoint, credentials).ConfigureAwait(false);
                     // A non-success status throws here and lands in the catch, so the token,
                     // cookie and user id keep their earlier values and Authenticated is not
                     // raised.

@@ -108,8 +108,8 @@ namespace PatternLibrary.Controllers
                 destinationPatternSets.Add(newPatternSet);
             }
 
-            List<PatternLibrary.Models.File> copiedFiles = new List<PatternLibrary.Models.File>(); ;
-            List<object> existingNames = new List<object>() ;
+            List<PatternLibrary.Models.File> copiedFiles = new List<PatternLibrary.Models.File>();
+            List<object> existingNames = new List<object>();
 
             foreach (PatternSet patternSet in destinationPatternSets)
             {
@@ -143,7 +143,7 @@ namespace PatternLibrary.Controllers
         [HttpGet]
         public FileContentResult Download(string patternIDs)
         {
-            int[] ids = Array.ConvertAll(patternIDs.Split(',').ToArray(), s => int.Parse((s)));
+            int[] ids = Array.ConvertAll(patternIDs.Split(','), s => int.Parse(s));
 
             ApiIdentity identity = IdentityUtilities.GetApiIdentity();
             int userid = (int)identity.UserID;
