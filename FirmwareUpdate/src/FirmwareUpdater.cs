@@ -115,7 +115,7 @@ namespace FirmwareUpdate {
             tmrHeartbeat.Start();
             tmrHeartbeat.Elapsed += TmrHeartbeat_Tick;
 
-            //tmrSyncWithDevices
+            //tmrSyncDevices
             tmrSyncDevices.Interval = double.Parse(System.Configuration.ConfigurationManager.AppSettings["AccountDataUpdateCheckInterval"]);
             tmrSyncDevices.Start();
             tmrSyncDevices.Elapsed += TmrSyncDevices_Elapsed;
